@@ -1,0 +1,13 @@
+/*
+ * Carries FluentValidation failures as an array, so they can be sent back as a body.
+ */
+using FluentValidation.Results;
+
+
+namespace Norrador.Core.Hosting.Attributes;
+
+
+public class ValidationExceptionView
+{
+    public required ValidationFailure[] Errors { get; set; }
+}

@@ -1,0 +1,25 @@
+using JetBrains.Annotations;
+using Microsoft.AspNetCore.Http;
+using System.Linq;
+using System.Net;
+
+namespace Norrador.Core.Hosting.Extensions;
+
+[PublicAPI]
+public static class HttpContextAccessorExtensions
+{
+    public static string GetClientIpAddress(this IHttpContextAccessor httpContextAccessor)
+    {
+        var forwarded = httpContextAccessor.HttpContext?.Request.Headers["X-Forwarded-For"].FirstOrDefault();
+        var forwardedIp = forwarded?.Split(',').First().Trim();
+
+        if (IPAddress.TryParse(forwardedIp, out var forwardedIpAddress))
+            return forwardedIpAddress.MapToIPv4().ToString();
+
+        var ipAddress = httpContextAccessor.HttpContext?.Connection.RemoteIpAddress;
+
+        return ipAddress == null
+            ? "127.0.0.1"
+            : ipAddress.MapToIPv4().ToString();
+    }
+}

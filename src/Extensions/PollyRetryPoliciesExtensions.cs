@@ -1,0 +1,25 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using Flurl.Http;
+using JetBrains.Annotations;
+using Polly;
+using Polly.Retry;
+
+namespace Norrador.Core.Hosting.Extensions;
+
+[PublicAPI]
+public static class PollyRetryPoliciesExtensions
+{
+    public static async Task<T> ExecuteWithRetryAsync<T>(Func<Task<T>> func, int retryCount, CancellationToken token)
+    {
+        var policy = Policy
+            .Handle<Exception>(ex =>
+                ex is not FlurlHttpException { StatusCode: 401 or 403 or 422 })
+            .WaitAndRetryAsync(retryCount, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)));
+        
+        token.ThrowIfCancellationRequested();
+
+        return await policy.ExecuteAsync(func);
+    }
+}

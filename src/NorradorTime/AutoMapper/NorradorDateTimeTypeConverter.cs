@@ -1,0 +1,18 @@
+using AutoMapper;
+using JetBrains.Annotations;
+
+namespace Norrador.Core.Hosting.NorradorTime.AutoMapper;
+
+[UsedImplicitly]
+public class NorradorDateTimeTypeConverter : ITypeConverter<DateTime, string>
+{
+    private readonly INorradorTimeService _timeService;
+
+    public NorradorDateTimeTypeConverter(INorradorTimeService timeService)
+    {
+        _timeService = timeService;
+    }
+
+    public string Convert
+        (DateTime source, string destination, ResolutionContext context) => _timeService.AddLocalUtcOffsetToUtcDate(source, "dd.MM.yyyy HH:mm");
+}

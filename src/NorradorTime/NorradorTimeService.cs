@@ -1,0 +1,113 @@
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Logging;
+using System;
+using System.Globalization;
+using System.Linq;
+using JetBrains.Annotations;
+
+namespace Norrador.Core.Hosting.NorradorTime;
+
+[UsedImplicitly]
+public class NorradorTimeService : INorradorTimeService
+{
+    private readonly IHttpContextAccessor _httpContextAccessor;
+    private readonly ILogger _logger;
+    private readonly TimeProvider _timeProvider;
+
+    public NorradorTimeService(IHttpContextAccessor httpContextAccessor, ILogger logger, TimeProvider timeProvider)
+    {
+        _httpContextAccessor = httpContextAccessor;
+        _logger = logger;
+        _timeProvider = timeProvider;
+    }
+
+    public virtual string AddLocalUtcOffsetToUtcDate(string utcDate, string format = "dd.MM.yyyy HH:mm")
+    {
+        var formattedDateParsed = DateTime.TryParse(
+            utcDate,
+            null,
+            DateTimeStyles.AdjustToUniversal,
+            out var parsedDate);
+
+        if (!formattedDateParsed)
+        {
+            formattedDateParsed = DateTime.TryParse(
+                utcDate,
+                CultureInfo.InvariantCulture,
+                DateTimeStyles.AdjustToUniversal,
+                out parsedDate);
+        }
+
+        return formattedDateParsed
+            ? AddLocalUtcOffsetToUtcDate(parsedDate, format)
+            : utcDate;
+    }
+
+    public string AddLocalUtcOffsetToUtcDate(DateTime? utcDate, string format = "dd.MM.yyyy HH:mm")
+    {
+        return utcDate.HasValue
+            ? AddLocalUtcOffsetToUtcDate(utcDate.Value, format)
+            : "";
+    }
+
+    public string AddLocalUtcOffsetToUtcDate(DateTime utcDate, string format = "dd.MM.yyyy HH:mm")
+    {
+        var timeZoneOffset = GetLocalTimeZoneOffset();
+        _logger.LogInformation(
+            "{LogKey} | {Method} | Используем {CultureEntity}: {CultureEntityName}",
+            "LocalDate",
+            "AddLocalUtcOffsetToUtcDate",
+            "CurrentCulture",
+            CultureInfo.CurrentCulture.Name);
+
+        var localDate = utcDate.Add(timeZoneOffset);
+        var localDateString = localDate.ToString(format);
+
+        _logger.LogInformation(
+            "{LogKey} | {Method} | UtcDate: {UtcDate} | Результат LocalDate: {LocalDate}",
+            "LocalDate",
+            "AddLocalUtcOffsetToUtcDate",
+            utcDate,
+            localDateString);
+        return localDateString;
+    }
+
+    public TimeSpan GetLocalTimeZoneOffset()
+    {
+        var headers = _httpContextAccessor?.HttpContext?.Request.Headers;
+
+        TimeSpan timeZoneOffset;
+        if (headers != null && headers.ContainsKey("TimeZoneOffset"))
+        {
+            var clientOffsetString = headers["TimeZoneOffset"].FirstOrDefault();
+            var parsed = int.TryParse(clientOffsetString, out var clientOffset);
+            timeZoneOffset = TimeSpan.FromMinutes(parsed ? -clientOffset : 0);
+
+            _logger.LogInformation(
+                "{LogKey} | {Method} | Используем {HeaderKey}={Offset} | CurrentTimeZone: {TimeZone}",
+                "LocalDate",
+                "AddLocalUtcOffsetToUtcDate",
+                "UiTimeZoneOffset",
+                clientOffsetString,
+                timeZoneOffset);
+        }
+        else
+        {
+            timeZoneOffset = _timeProvider.LocalTimeZone.BaseUtcOffset;
+
+            _logger.LogInformation(
+                "{LogKey} | {Method} | Используем серверную CurrentTimeZone: {TimeZone}",
+                "LocalDate",
+                "AddLocalUtcOffsetToUtcDate",
+                timeZoneOffset);
+        }
+
+        return timeZoneOffset;
+    }
+
+    public DateTimeOffset AdjustUtcToLocalTimeZone(DateTime dateTime)
+    {
+        var timeZoneOffset = GetLocalTimeZoneOffset();
+        return new DateTimeOffset(dateTime, timeZoneOffset);
+    }
+}

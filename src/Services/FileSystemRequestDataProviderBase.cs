@@ -1,0 +1,87 @@
+using System.IO.Abstractions;
+using FluentValidation;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Options;
+using Newtonsoft.Json;
+using Norrador.Core.DataModels.BaseModels;
+using Norrador.Core.DataModels.RequestModels;
+using Norrador.Core.Hosting.Options;
+using Norrador.Core.Hosting.Services.Interfaces;
+
+namespace Norrador.Core.Hosting.Services;
+
+/// <summary>
+/// Десериализатор входных моделей с деревом вида CalculationId\ModelName
+/// </summary>
+public abstract class FileSystemRequestDataProviderBase<TRequest> : ITransmitDataProvider<TRequest, string>
+    where TRequest : IEntityGuidId, ICalculationId
+{
+    private readonly IValidator<TRequest>            _validator;
+    private readonly IFileSystem                     _fileSystem;
+    private readonly CalcRequestOptions              _calcRequestOptions;
+    private readonly ILogger                         _logger;
+
+    protected abstract string Folder();
+
+    /// <inheritdoc />
+    protected FileSystemRequestDataProviderBase(
+        IFileSystem                                 fileSystem,
+        IValidator<TRequest>                        validator,
+        IOptions<CalcRequestOptions>                options,
+        ILogger                                     logger)
+    {
+        _fileSystem = fileSystem;
+        _logger = logger;
+        _validator = validator;
+        _calcRequestOptions = options?.Value ?? throw new ArgumentNullException(nameof(CalcRequestOptions));
+    }
+
+    /// <inheritdoc />
+    public async Task<string> SaveAsync(TRequest data, CancellationToken token)
+    {
+        await _validator.ValidateAndThrowAsync(data, token).ConfigureAwait(false);
+
+        if (_logger.IsEnabled(LogLevel.Information))
+            _logger.LogInformation("{LogKey} | {Method} | Модель {Model} прошла валидацию", "TransmitData", nameof(SaveAsync), typeof(TRequest).Name);
+
+        var str = JsonConvert.SerializeObject(data);
+
+        var folderInfo = _fileSystem.Directory.CreateDirectory(_fileSystem.Path.Combine(_calcRequestOptions.RootFolder, Folder(), data.CalculationId.ToString()));
+
+        var fileName = data.Id + ".json";
+        var filePath = _fileSystem.Path.Combine(folderInfo.FullName, fileName);
+
+        await folderInfo.FileSystem.File.WriteAllTextAsync(filePath, str, token).ConfigureAwait(false);
+
+        if (_logger.IsEnabled(LogLevel.Information))
+            _logger.LogInformation("{LogKey} | {Method} | Файл {FileName} успешно записан в папку {Folder}", "TransmitData", nameof(SaveAsync), fileName, Folder());
+
+        return _fileSystem.Path.Combine(data.CalculationId.ToString(), data.Id.ToString());
+    }
+
+    /// <inheritdoc />
+    public async Task<TRequest> GetAsync(string key, CancellationToken token)
+    {
+        ValidateKey(key);
+
+        var fileName     = key + ".json";
+        var relativePath = _fileSystem.Path.Combine(Folder(), fileName);
+
+        var fileInfo = _fileSystem.FileInfo.New(_fileSystem.Path.Combine(_calcRequestOptions.RootFolder, relativePath));
+        if (fileInfo is null)
+            throw new FileNotFoundException($"Файл {relativePath} с данными для расчёта не найден");
+
+        var fileText = await _fileSystem.File.ReadAllTextAsync(fileInfo.FullName, token).ConfigureAwait(false);
+
+        if (_logger.IsEnabled(LogLevel.Information))
+            _logger.LogInformation("{LogKey} | {Method} | Файл {FileName} успешно получен", "TransmitData", nameof(GetAsync), fileInfo.Name);
+
+        return JsonConvert.DeserializeObject<TRequest>(fileText);
+    }
+
+    private void ValidateKey(string key)
+    {
+        if (key.Split(_fileSystem.Path.DirectorySeparatorChar).Any(id => !Guid.TryParse(id, out _)))
+            throw new ValidationException($"Идентификатор {key} должен состоять из CalculationId\\RequestId (Guids)");
+    }
+}

@@ -1,0 +1,19 @@
+using FluentValidation;
+using JetBrains.Annotations;
+using Norrador.Core.DataModels.RequestModels;
+using Norrador.Core.Validation;
+
+namespace Norrador.Core.Hosting.Validation;
+
+[UsedImplicitly]
+public class DmCalculationRequestValidator : CustomAbstractValidator<DmCalculationRequest>
+{
+    protected override void DefineValidation()
+    {
+        RuleFor(x => x.Id)
+           .NotEmpty();
+
+        RuleFor(x => x.CalculationId)
+           .NotEmpty();
+    }
+}
