@@ -1,0 +1,9 @@
+namespace Norrador.Core.DataModels.BaseModels;
+
+/// <summary>
+/// Сущность с именем
+/// </summary>
+public interface INameEntity
+{
+    string Name { get; }
+}
