@@ -24,8 +24,9 @@ namespace Norrador.Core.Hosting.Attributes
                     context.ExceptionHandled = true;
                     var messages = new ValidationExceptionView
                     {
-                        Errors = ee.Errors?.ToArray() ??
-                                 [
+                        Errors = ee.Errors?.Any() == true
+                                 ? ee.Errors.ToArray()
+                                 : [
                                      new FluentValidation.Results.ValidationFailure("", ee.Message)
                                  ]
                     };

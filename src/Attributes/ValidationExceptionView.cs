@@ -9,5 +9,5 @@ namespace Norrador.Core.Hosting.Attributes;
 
 public class ValidationExceptionView
 {
-    public required ValidationFailure[] Errors { get; set; }
+    public ValidationFailure[]? Errors { get; set; }
 }

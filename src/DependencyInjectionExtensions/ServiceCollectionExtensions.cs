@@ -14,6 +14,7 @@ public static class ServiceCollectionExtensions
 {
     public static IServiceCollection AddNorradorTime(this IServiceCollection services)
     {
+        services.AddHttpContextAccessor();
         services.AddSingleton<INorradorTimeService, NorradorTimeService>();
         services.AddSingleton<INorradorUtcTimeService, NorradorUtcTimeService>();
         services.TryAddSingleton(service => TimeProvider.System);

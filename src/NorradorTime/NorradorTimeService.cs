@@ -14,7 +14,7 @@ public class NorradorTimeService : INorradorTimeService
     private readonly ILogger _logger;
     private readonly TimeProvider _timeProvider;
 
-    public NorradorTimeService(IHttpContextAccessor httpContextAccessor, ILogger logger, TimeProvider timeProvider)
+    public NorradorTimeService(IHttpContextAccessor httpContextAccessor, ILogger<NorradorTimeService> logger, TimeProvider timeProvider)
     {
         _httpContextAccessor = httpContextAccessor;
         _logger = logger;
@@ -108,6 +108,6 @@ public class NorradorTimeService : INorradorTimeService
     public DateTimeOffset AdjustUtcToLocalTimeZone(DateTime dateTime)
     {
         var timeZoneOffset = GetLocalTimeZoneOffset();
-        return new DateTimeOffset(dateTime, timeZoneOffset);
+        return new DateTimeOffset(dateTime.Ticks, TimeSpan.Zero).ToOffset(timeZoneOffset);
     }
 }

@@ -15,7 +15,7 @@ public class FileSystemDmRequestDataProvider : FileSystemRequestDataProviderBase
         IFileSystem                             fileSystem,
         IValidator<DmCalculationRequest>        validator,
         IOptions<CalcRequestOptions>            options,
-        ILogger                                 logger) : base(fileSystem, validator, options, logger)
+        ILogger<FileSystemDmRequestDataProvider> logger) : base(fileSystem, validator, options, logger)
     {
     }
 

@@ -15,7 +15,7 @@ public class FileSystemRouteRequestDataProvider : FileSystemRequestDataProviderB
         IFileSystem                                  fileSystem,
         IValidator<RouteCalculationRequest>          validator,
         IOptions<CalcRequestOptions>                 options,
-        ILogger                                      logger) : base(fileSystem, validator, options, logger)
+        ILogger<FileSystemRouteRequestDataProvider> logger) : base(fileSystem, validator, options, logger)
     {
     }
 
