@@ -29,4 +29,34 @@ public class GisTests
             ["Код должен быть установлен", "Адрес Gateway должен быть установлен", "Адрес UI должен быть установлен", "Адрес UI панели администратора должен быть установлен"],
             exception.Failures);
     }
+
+    [Fact]
+    public void Provider_gives_the_code_and_addresses_from_the_options()
+    {
+        var gis = Build(new()
+        {
+            ["GisOptions:Code"] = "TS",
+            ["GisOptions:IdentityServerAddress"] = "http://localhost:5001",
+            ["GisOptions:ApiGatewayAddress"] = "http://localhost:5002",
+            ["GisOptions:UiAddress"] = "http://localhost:5003",
+            ["GisOptions:AdminUiAddress"] = "http://localhost:5004"
+        }).Services.GetRequiredService<IGisProviderService>();
+
+        Assert.Equal(GisCode.TerritorialScheme, gis.GetCode());
+        Assert.Equal(new Uri("http://localhost:5003"), gis.GetUiAddress());
+        Assert.Equal(new Uri("http://localhost:5002"), gis.GetApiGatewayAddress());
+    }
+
+    [Fact]
+    public void Blank_code_falls_back_to_the_gis_key_and_unknown_codes_are_rejected()
+    {
+        var builder = Host.CreateApplicationBuilder();
+        builder.Configuration.AddInMemoryCollection(new Dictionary<string, string?> { ["GIS"] = "ROP" });
+        builder.Services.AddNorradorGisProvider(builder.Configuration).AddSingleton(Microsoft.Extensions.Options.Options.Create(new GisOptions()));
+
+        var gis = builder.Build().Services.GetRequiredService<IGisProviderService>();
+
+        Assert.Equal("ROP", (string)gis.GetCode());
+        Assert.Throws<ArgumentOutOfRangeException>(() => GisCode.Create("XX"));
+    }
 }
