@@ -10,11 +10,12 @@ namespace Norrador.Core.Hosting.Tests;
 
 public class GisTests
 {
-    private static IHost Build(Dictionary<string, string?> settings)
+    private static IHost Build(Dictionary<string, string?> settings, Action<IServiceCollection>? configure = null)
     {
         var builder = Host.CreateApplicationBuilder();
         builder.Configuration.AddInMemoryCollection(settings);
         builder.Services.AddNorradorGisProvider(builder.Configuration);
+        configure?.Invoke(builder.Services);
         return builder.Build();
     }
 
@@ -50,11 +51,8 @@ public class GisTests
     [Fact]
     public void Blank_code_falls_back_to_the_gis_key_and_unknown_codes_are_rejected()
     {
-        var builder = Host.CreateApplicationBuilder();
-        builder.Configuration.AddInMemoryCollection(new Dictionary<string, string?> { ["GIS"] = "ROP" });
-        builder.Services.AddNorradorGisProvider(builder.Configuration).AddSingleton(Microsoft.Extensions.Options.Options.Create(new GisOptions()));
-
-        var gis = builder.Build().Services.GetRequiredService<IGisProviderService>();
+        var gis = Build(new() { ["GIS"] = "ROP" }, s => s.AddSingleton(Microsoft.Extensions.Options.Options.Create(new GisOptions())))
+            .Services.GetRequiredService<IGisProviderService>();
 
         Assert.Equal("ROP", (string)gis.GetCode());
         Assert.Throws<ArgumentOutOfRangeException>(() => GisCode.Create("XX"));
