@@ -14,12 +14,12 @@ public static class HttpContextAccessorExtensions
         var forwardedIp = forwarded?.Split(',').First().Trim();
 
         if (IPAddress.TryParse(forwardedIp, out var forwardedIpAddress))
-            return forwardedIpAddress.MapToIPv4().ToString();
+            return (forwardedIpAddress.IsIPv4MappedToIPv6 ? forwardedIpAddress.MapToIPv4() : forwardedIpAddress).ToString();
 
         var ipAddress = httpContextAccessor.HttpContext?.Connection.RemoteIpAddress;
 
         return ipAddress == null
             ? "127.0.0.1"
-            : ipAddress.MapToIPv4().ToString();
+            : (ipAddress.IsIPv4MappedToIPv6 ? ipAddress.MapToIPv4() : ipAddress).ToString();
     }
 }

@@ -20,6 +20,6 @@ public static class PollyRetryPoliciesExtensions
         
         token.ThrowIfCancellationRequested();
 
-        return await policy.ExecuteAsync(func);
+        return await policy.ExecuteAsync(_ => func(), token);
     }
 }

@@ -10,6 +10,6 @@ public interface INorradorTimeService
     string AddLocalUtcOffsetToUtcDate(DateTime? utcDate, string format = "dd.MM.yyyy HH:mm");
     string AddLocalUtcOffsetToUtcDate(DateTime utcDate, string format = "dd.MM.yyyy HH:mm");
 
-    TimeSpan GetLocalTimeZoneOffset();
+    TimeSpan GetLocalTimeZoneOffset(DateTime? utcDate = null);
     DateTimeOffset AdjustUtcToLocalTimeZone(DateTime dateTime);
 }

@@ -52,7 +52,7 @@ public class NorradorTimeService : INorradorTimeService
 
     public string AddLocalUtcOffsetToUtcDate(DateTime utcDate, string format = "dd.MM.yyyy HH:mm")
     {
-        var timeZoneOffset = GetLocalTimeZoneOffset();
+        var timeZoneOffset = GetLocalTimeZoneOffset(utcDate);
         _logger.LogInformation(
             "{LogKey} | {Method} | Используем {CultureEntity}: {CultureEntityName}",
             "LocalDate",
@@ -72,7 +72,7 @@ public class NorradorTimeService : INorradorTimeService
         return localDateString;
     }
 
-    public TimeSpan GetLocalTimeZoneOffset()
+    public TimeSpan GetLocalTimeZoneOffset(DateTime? utcDate = null)
     {
         var headers = _httpContextAccessor?.HttpContext?.Request.Headers;
 
@@ -93,7 +93,8 @@ public class NorradorTimeService : INorradorTimeService
         }
         else
         {
-            timeZoneOffset = _timeProvider.LocalTimeZone.BaseUtcOffset;
+            timeZoneOffset = _timeProvider.LocalTimeZone.GetUtcOffset(
+                new DateTimeOffset((utcDate ?? _timeProvider.GetUtcNow().UtcDateTime).Ticks, TimeSpan.Zero));
 
             _logger.LogInformation(
                 "{LogKey} | {Method} | Используем серверную CurrentTimeZone: {TimeZone}",
@@ -107,7 +108,7 @@ public class NorradorTimeService : INorradorTimeService
 
     public DateTimeOffset AdjustUtcToLocalTimeZone(DateTime dateTime)
     {
-        var timeZoneOffset = GetLocalTimeZoneOffset();
+        var timeZoneOffset = GetLocalTimeZoneOffset(dateTime);
         return new DateTimeOffset(dateTime.Ticks, TimeSpan.Zero).ToOffset(timeZoneOffset);
     }
 }

@@ -68,7 +68,7 @@ public abstract class FileSystemRequestDataProviderBase<TRequest> : ITransmitDat
         var relativePath = _fileSystem.Path.Combine(Folder(), fileName);
 
         var fileInfo = _fileSystem.FileInfo.New(_fileSystem.Path.Combine(_calcRequestOptions.RootFolder, relativePath));
-        if (fileInfo is null)
+        if (!fileInfo.Exists)
             throw new FileNotFoundException($"Файл {relativePath} с данными для расчёта не найден");
 
         var fileText = await _fileSystem.File.ReadAllTextAsync(fileInfo.FullName, token).ConfigureAwait(false);

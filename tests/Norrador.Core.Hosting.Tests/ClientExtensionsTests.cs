@@ -29,15 +29,27 @@ public class ClientExtensionsTests
     }
 
     [Fact]
+    public async Task Retries_stop_when_the_caller_cancels()
+    {
+        using var cancellation = new CancellationTokenSource(TimeSpan.FromMilliseconds(200));
+
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => PollyRetryPoliciesExtensions.ExecuteWithRetryAsync<int>(
+            () => throw new HttpRequestException("сбой"), 1, cancellation.Token));
+    }
+
+    [Fact]
     public void Client_address_prefers_forwarded_for_then_the_connection_as_ipv4()
     {
         var forwarded = new DefaultHttpContext();
         forwarded.Request.Headers["X-Forwarded-For"] = "203.0.113.5, 198.51.100.1";
         var direct = new DefaultHttpContext();
         direct.Connection.RemoteIpAddress = IPAddress.Parse("::ffff:192.0.2.7");
+        var ipv6 = new DefaultHttpContext();
+        ipv6.Connection.RemoteIpAddress = IPAddress.IPv6Loopback;
 
         Assert.Equal("203.0.113.5", new HttpContextAccessor { HttpContext = forwarded }.GetClientIpAddress());
         Assert.Equal("192.0.2.7", new HttpContextAccessor { HttpContext = direct }.GetClientIpAddress());
+        Assert.Equal("::1", new HttpContextAccessor { HttpContext = ipv6 }.GetClientIpAddress());
         Assert.Equal("127.0.0.1", new HttpContextAccessor { HttpContext = null }.GetClientIpAddress());
     }
 
