@@ -4,6 +4,7 @@ using System;
 using System.Globalization;
 using System.Linq;
 using JetBrains.Annotations;
+using Norrador.Core.Hosting.Constants;
 
 namespace Norrador.Core.Hosting.NorradorTime;
 
@@ -21,7 +22,7 @@ public class NorradorTimeService : INorradorTimeService
         _timeProvider = timeProvider;
     }
 
-    public virtual string AddLocalUtcOffsetToUtcDate(string utcDate, string format = "dd.MM.yyyy HH:mm")
+    public virtual string AddLocalUtcOffsetToUtcDate(string utcDate, string format = DateFormats.Default)
     {
         var formattedDateParsed = DateTime.TryParse(
             utcDate,
@@ -43,19 +44,19 @@ public class NorradorTimeService : INorradorTimeService
             : utcDate;
     }
 
-    public string AddLocalUtcOffsetToUtcDate(DateTime? utcDate, string format = "dd.MM.yyyy HH:mm")
+    public string AddLocalUtcOffsetToUtcDate(DateTime? utcDate, string format = DateFormats.Default)
     {
         return utcDate.HasValue
             ? AddLocalUtcOffsetToUtcDate(utcDate.Value, format)
             : "";
     }
 
-    public string AddLocalUtcOffsetToUtcDate(DateTime utcDate, string format = "dd.MM.yyyy HH:mm")
+    public string AddLocalUtcOffsetToUtcDate(DateTime utcDate, string format = DateFormats.Default)
     {
         var timeZoneOffset = GetLocalTimeZoneOffset(utcDate);
         _logger.LogInformation(
             "{LogKey} | {Method} | Используем {CultureEntity}: {CultureEntityName}",
-            "LocalDate",
+            LogKeys.LocalDate,
             "AddLocalUtcOffsetToUtcDate",
             "CurrentCulture",
             CultureInfo.CurrentCulture.Name);
@@ -65,7 +66,7 @@ public class NorradorTimeService : INorradorTimeService
 
         _logger.LogInformation(
             "{LogKey} | {Method} | UtcDate: {UtcDate} | Результат LocalDate: {LocalDate}",
-            "LocalDate",
+            LogKeys.LocalDate,
             "AddLocalUtcOffsetToUtcDate",
             utcDate,
             localDateString);
@@ -77,15 +78,15 @@ public class NorradorTimeService : INorradorTimeService
         var headers = _httpContextAccessor?.HttpContext?.Request.Headers;
 
         TimeSpan timeZoneOffset;
-        if (headers != null && headers.ContainsKey("TimeZoneOffset"))
+        if (headers != null && headers.ContainsKey(HttpContextSettings.UiTimeZoneOffset))
         {
-            var clientOffsetString = headers["TimeZoneOffset"].FirstOrDefault();
+            var clientOffsetString = headers[HttpContextSettings.UiTimeZoneOffset].FirstOrDefault();
             var parsed = int.TryParse(clientOffsetString, out var clientOffset);
             timeZoneOffset = TimeSpan.FromMinutes(parsed ? -clientOffset : 0);
 
             _logger.LogInformation(
                 "{LogKey} | {Method} | Используем {HeaderKey}={Offset} | CurrentTimeZone: {TimeZone}",
-                "LocalDate",
+                LogKeys.LocalDate,
                 "AddLocalUtcOffsetToUtcDate",
                 "UiTimeZoneOffset",
                 clientOffsetString,
@@ -98,7 +99,7 @@ public class NorradorTimeService : INorradorTimeService
 
             _logger.LogInformation(
                 "{LogKey} | {Method} | Используем серверную CurrentTimeZone: {TimeZone}",
-                "LocalDate",
+                LogKeys.LocalDate,
                 "AddLocalUtcOffsetToUtcDate",
                 timeZoneOffset);
         }

@@ -6,6 +6,7 @@ using Microsoft.Extensions.Options;
 using Newtonsoft.Json;
 using Norrador.Core.DataModels.BaseModels;
 using Norrador.Core.DataModels.RequestModels;
+using Norrador.Core.Hosting.Constants;
 using Norrador.Core.Hosting.Options;
 using Norrador.Core.Hosting.Services.Interfaces;
 
@@ -45,7 +46,7 @@ public abstract class FileSystemNYearsDataProviderBase<TRequest> : ITransmitData
         await _validator.ValidateAndThrowAsync(data, token).ConfigureAwait(false);
 
         if (_logger.IsEnabled(LogLevel.Information))
-            _logger.LogInformation("{LogKey} | {Method} | Модель {Model} прошла валидацию", "TransmitData", nameof(SaveAsync), typeof(TRequest).Name);
+            _logger.LogInformation("{LogKey} | {Method} | Модель {Model} прошла валидацию", LogKeys.TransmitData, nameof(SaveAsync), typeof(TRequest).Name);
 
         var str = JsonConvert.SerializeObject(data);
 
@@ -60,7 +61,7 @@ public abstract class FileSystemNYearsDataProviderBase<TRequest> : ITransmitData
 
         if (_logger.IsEnabled(LogLevel.Information))
             _logger.LogInformation(
-                "{LogKey} | {Method} | Файл {FileName} успешно записан в папку {Folder}{SubFolder}", "TransmitData",
+                "{LogKey} | {Method} | Файл {FileName} успешно записан в папку {Folder}{SubFolder}", LogKeys.TransmitData,
                 nameof(SaveAsync), fileName, Folder(), subFolder);
 
         return _fileSystem.Path.Combine( string.IsNullOrWhiteSpace(subFolder) 
@@ -97,7 +98,7 @@ public abstract class FileSystemNYearsDataProviderBase<TRequest> : ITransmitData
         var fileText = await _fileSystem.File.ReadAllTextAsync(fileInfo.FullName, token).ConfigureAwait(false);
 
         if (_logger.IsEnabled(LogLevel.Information))
-            _logger.LogInformation("{LogKey} | {Method} | Файл {FileName} успешно получен", "TransmitData", nameof(GetAsync), fileInfo.Name);
+            _logger.LogInformation("{LogKey} | {Method} | Файл {FileName} успешно получен", LogKeys.TransmitData, nameof(GetAsync), fileInfo.Name);
 
         return JsonConvert.DeserializeObject<TRequest>(fileText);
     }

@@ -5,6 +5,7 @@ using Microsoft.Extensions.Options;
 using Newtonsoft.Json;
 using Norrador.Core.DataModels.BaseModels;
 using Norrador.Core.DataModels.RequestModels;
+using Norrador.Core.Hosting.Constants;
 using Norrador.Core.Hosting.Options;
 using Norrador.Core.Hosting.Services.Interfaces;
 
@@ -42,7 +43,7 @@ public abstract class FileSystemRequestDataProviderBase<TRequest> : ITransmitDat
         await _validator.ValidateAndThrowAsync(data, token).ConfigureAwait(false);
 
         if (_logger.IsEnabled(LogLevel.Information))
-            _logger.LogInformation("{LogKey} | {Method} | Модель {Model} прошла валидацию", "TransmitData", nameof(SaveAsync), typeof(TRequest).Name);
+            _logger.LogInformation("{LogKey} | {Method} | Модель {Model} прошла валидацию", LogKeys.TransmitData, nameof(SaveAsync), typeof(TRequest).Name);
 
         var str = JsonConvert.SerializeObject(data);
 
@@ -54,7 +55,7 @@ public abstract class FileSystemRequestDataProviderBase<TRequest> : ITransmitDat
         await folderInfo.FileSystem.File.WriteAllTextAsync(filePath, str, token).ConfigureAwait(false);
 
         if (_logger.IsEnabled(LogLevel.Information))
-            _logger.LogInformation("{LogKey} | {Method} | Файл {FileName} успешно записан в папку {Folder}", "TransmitData", nameof(SaveAsync), fileName, Folder());
+            _logger.LogInformation("{LogKey} | {Method} | Файл {FileName} успешно записан в папку {Folder}", LogKeys.TransmitData, nameof(SaveAsync), fileName, Folder());
 
         return _fileSystem.Path.Combine(data.CalculationId.ToString(), data.Id.ToString());
     }
@@ -74,7 +75,7 @@ public abstract class FileSystemRequestDataProviderBase<TRequest> : ITransmitDat
         var fileText = await _fileSystem.File.ReadAllTextAsync(fileInfo.FullName, token).ConfigureAwait(false);
 
         if (_logger.IsEnabled(LogLevel.Information))
-            _logger.LogInformation("{LogKey} | {Method} | Файл {FileName} успешно получен", "TransmitData", nameof(GetAsync), fileInfo.Name);
+            _logger.LogInformation("{LogKey} | {Method} | Файл {FileName} успешно получен", LogKeys.TransmitData, nameof(GetAsync), fileInfo.Name);
 
         return JsonConvert.DeserializeObject<TRequest>(fileText);
     }

@@ -1,5 +1,6 @@
 using AutoMapper;
 using JetBrains.Annotations;
+using Norrador.Core.Hosting.Constants;
 
 namespace Norrador.Core.Hosting.NorradorTime.AutoMapper;
 
@@ -16,6 +17,6 @@ public class NorradorDateTimeNullableTypeConverter : ITypeConverter<DateTime?, s
     public string Convert
         (DateTime? source, string destination, ResolutionContext context)
     {
-        return _timeService.AddLocalUtcOffsetToUtcDate(source, "dd.MM.yyyy HH:mm");
+        return _timeService.AddLocalUtcOffsetToUtcDate(source, DateFormats.Default);
     }
 }

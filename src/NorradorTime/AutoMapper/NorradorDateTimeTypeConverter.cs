@@ -1,5 +1,6 @@
 using AutoMapper;
 using JetBrains.Annotations;
+using Norrador.Core.Hosting.Constants;
 
 namespace Norrador.Core.Hosting.NorradorTime.AutoMapper;
 
@@ -14,5 +15,5 @@ public class NorradorDateTimeTypeConverter : ITypeConverter<DateTime, string>
     }
 
     public string Convert
-        (DateTime source, string destination, ResolutionContext context) => _timeService.AddLocalUtcOffsetToUtcDate(source, "dd.MM.yyyy HH:mm");
+        (DateTime source, string destination, ResolutionContext context) => _timeService.AddLocalUtcOffsetToUtcDate(source, DateFormats.Default);
 }
