@@ -57,8 +57,8 @@ public class NorradorTimeService : INorradorTimeService
         _logger.LogInformation(
             "{LogKey} | {Method} | Используем {CultureEntity}: {CultureEntityName}",
             LogKeys.LocalDate,
-            "AddLocalUtcOffsetToUtcDate",
-            "CurrentCulture",
+            nameof(AddLocalUtcOffsetToUtcDate),
+            nameof(CultureInfo.CurrentCulture),
             CultureInfo.CurrentCulture.Name);
 
         var localDate = utcDate.Add(timeZoneOffset);
@@ -67,7 +67,7 @@ public class NorradorTimeService : INorradorTimeService
         _logger.LogInformation(
             "{LogKey} | {Method} | UtcDate: {UtcDate} | Результат LocalDate: {LocalDate}",
             LogKeys.LocalDate,
-            "AddLocalUtcOffsetToUtcDate",
+            nameof(AddLocalUtcOffsetToUtcDate),
             utcDate,
             localDateString);
         return localDateString;
@@ -87,8 +87,8 @@ public class NorradorTimeService : INorradorTimeService
             _logger.LogInformation(
                 "{LogKey} | {Method} | Используем {HeaderKey}={Offset} | CurrentTimeZone: {TimeZone}",
                 LogKeys.LocalDate,
-                "AddLocalUtcOffsetToUtcDate",
-                "UiTimeZoneOffset",
+                nameof(AddLocalUtcOffsetToUtcDate),
+                nameof(HttpContextSettings.UiTimeZoneOffset),
                 clientOffsetString,
                 timeZoneOffset);
         }
@@ -100,7 +100,7 @@ public class NorradorTimeService : INorradorTimeService
             _logger.LogInformation(
                 "{LogKey} | {Method} | Используем серверную CurrentTimeZone: {TimeZone}",
                 LogKeys.LocalDate,
-                "AddLocalUtcOffsetToUtcDate",
+                nameof(AddLocalUtcOffsetToUtcDate),
                 timeZoneOffset);
         }
 
