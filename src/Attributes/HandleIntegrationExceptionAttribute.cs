@@ -1,4 +1,5 @@
 using JetBrains.Annotations;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Norrador.Core.Hosting.Exceptions;
@@ -15,7 +16,7 @@ namespace Norrador.Core.Hosting.Attributes
             {
                 context.ExceptionHandled = true;
                 context.HttpContext.Response.ContentType = "application/json";
-                context.HttpContext.Response.StatusCode = 500;
+                context.HttpContext.Response.StatusCode = StatusCodes.Status500InternalServerError;
                 context.Result = new JsonResult(new {message = exception.Message});
             }
             else

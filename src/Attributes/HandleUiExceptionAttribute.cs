@@ -32,17 +32,17 @@ namespace Norrador.Core.Hosting.Attributes
                     };
 
                     context.Result = new JsonResult(messages);
-                    context.HttpContext.Response.StatusCode = 422;
+                    context.HttpContext.Response.StatusCode = StatusCodes.Status422UnprocessableEntity;
                     break;
                 case AccessDeniedException ee:
                     context.ExceptionHandled = true;
                     context.Result = new JsonResult(ee.Message);
-                    context.HttpContext.Response.StatusCode = 403;
+                    context.HttpContext.Response.StatusCode = StatusCodes.Status403Forbidden;
                     break;
                 case ConflictedDataException ee:
                     context.ExceptionHandled = true;
                     context.Result = new JsonResult(ee.Message);
-                    context.HttpContext.Response.StatusCode = 409;
+                    context.HttpContext.Response.StatusCode = StatusCodes.Status409Conflict;
                     break;
                 default:
                     base.OnException(context);

@@ -4,6 +4,7 @@ using FluentValidation;
 using FluentValidation.AspNetCore;
 using JetBrains.Annotations;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.ApplicationModels;
 using Microsoft.AspNetCore.ResponseCompression;
@@ -87,7 +88,7 @@ namespace Norrador.Core.Hosting.DependencyInjectionExtensions
                 options.InvalidModelStateResponseFactory = context =>
                     new BadRequestObjectResult(context.ModelState)
                     {
-                        StatusCode = 422, 
+                        StatusCode = StatusCodes.Status422UnprocessableEntity, 
                         ContentTypes = new ()
                         {
                             "application/json"
@@ -168,7 +169,7 @@ namespace Norrador.Core.Hosting.DependencyInjectionExtensions
                 {
                     options.InvalidModelStateResponseFactory = context => new BadRequestObjectResult(context.ModelState)
                     {
-                        StatusCode = 422, 
+                        StatusCode = StatusCodes.Status422UnprocessableEntity, 
                         ContentTypes = new()
                         {
                             "application/json"

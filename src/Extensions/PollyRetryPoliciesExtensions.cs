@@ -3,6 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Flurl.Http;
 using JetBrains.Annotations;
+using Microsoft.AspNetCore.Http;
 using Polly;
 using Polly.Retry;
 
@@ -15,7 +16,7 @@ public static class PollyRetryPoliciesExtensions
     {
         var policy = Policy
             .Handle<Exception>(ex =>
-                ex is not FlurlHttpException { StatusCode: 401 or 403 or 422 })
+                ex is not FlurlHttpException { StatusCode: StatusCodes.Status401Unauthorized or StatusCodes.Status403Forbidden or StatusCodes.Status422UnprocessableEntity })
             .WaitAndRetryAsync(retryCount, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)));
         
         token.ThrowIfCancellationRequested();
