@@ -19,9 +19,8 @@ public static class ExceptionExtensions
     [UsedImplicitly]
     public static ValidationException CreateValidationException(this string message, string? propertyName = null, Exception? innerException = null)
     {
-        var exception = innerException?.Message ?? message;
         return new ValidationException
-            (exception, new[] { new ValidationFailure(propertyName ?? "", message) });
+            (innerException?.Message ?? message, new[] { new ValidationFailure(propertyName ?? "", message) });
     }
 
     /// <summary>

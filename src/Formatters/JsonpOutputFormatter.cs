@@ -34,9 +34,6 @@ public class JsonpOutputFormatter : StringOutputFormatter
         if (string.IsNullOrEmpty(str))
             return Task.CompletedTask;
 
-        var httpContext = context.HttpContext;
-        var response = httpContext.Response;
-
-        return response.WriteAsync(str, encoding);
+        return context.HttpContext.Response.WriteAsync(str, encoding);
     }
 }
