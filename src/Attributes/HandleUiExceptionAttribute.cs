@@ -20,28 +20,28 @@ namespace Norrador.Core.Hosting.Attributes
             ArgumentNullException.ThrowIfNull(context);
             switch (context.Exception)
             {
-                case ValidationException ee:
+                case ValidationException exception:
                     context.ExceptionHandled = true;
                     var messages = new ValidationExceptionView
                     {
-                        Errors = ee.Errors?.Any() == true
-                                 ? ee.Errors.ToArray()
+                        Errors = exception.Errors?.Any() == true
+                                 ? exception.Errors.ToArray()
                                  : [
-                                     new FluentValidation.Results.ValidationFailure("", ee.Message)
+                                     new FluentValidation.Results.ValidationFailure("", exception.Message)
                                  ]
                     };
 
                     context.Result = new JsonResult(messages);
                     context.HttpContext.Response.StatusCode = StatusCodes.Status422UnprocessableEntity;
                     break;
-                case AccessDeniedException ee:
+                case AccessDeniedException exception:
                     context.ExceptionHandled = true;
-                    context.Result = new JsonResult(ee.Message);
+                    context.Result = new JsonResult(exception.Message);
                     context.HttpContext.Response.StatusCode = StatusCodes.Status403Forbidden;
                     break;
-                case ConflictedDataException ee:
+                case ConflictedDataException exception:
                     context.ExceptionHandled = true;
-                    context.Result = new JsonResult(ee.Message);
+                    context.Result = new JsonResult(exception.Message);
                     context.HttpContext.Response.StatusCode = StatusCodes.Status409Conflict;
                     break;
                 default:
