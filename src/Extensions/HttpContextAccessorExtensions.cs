@@ -14,12 +14,15 @@ public static class HttpContextAccessorExtensions
         var forwardedIp = forwarded?.Split(',').First().Trim();
 
         if (IPAddress.TryParse(forwardedIp, out var forwardedIpAddress))
-            return (forwardedIpAddress.IsIPv4MappedToIPv6 ? forwardedIpAddress.MapToIPv4() : forwardedIpAddress).ToString();
+            return ToClientAddressString(forwardedIpAddress);
 
         var ipAddress = httpContextAccessor.HttpContext?.Connection.RemoteIpAddress;
 
         return ipAddress == null
             ? "127.0.0.1"
-            : (ipAddress.IsIPv4MappedToIPv6 ? ipAddress.MapToIPv4() : ipAddress).ToString();
+            : ToClientAddressString(ipAddress);
     }
+
+    private static string ToClientAddressString(IPAddress address) =>
+        (address.IsIPv4MappedToIPv6 ? address.MapToIPv4() : address).ToString();
 }
